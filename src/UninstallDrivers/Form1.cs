@@ -229,7 +229,7 @@ namespace UninstallDrivers
             SelfLog(
                 "\n"
                 + "Usage:\n"
-                + "\tUninstallDrivers.exe [-s | --silent] [-h | --help] [-f | -force]\n"
+                + "\tUninstallDrivers.exe [-s | --silent] [-h | --help] [-f | --force]\n"
                 + "\n"
                 + "\tUninstallDrivers.exe [-s | --silent] \n"
                 + "\t  Note: Uninstaller will run in silent mode, there will be no pop-up windows.\n"
@@ -870,9 +870,10 @@ namespace UninstallDrivers
                         + "\"\n";
                 }
             }
-            // Each collected command ends with a newline, so splitting gives one command per
-            // entry. An empty collection skips the loop below.
-            string[] disconnectdevice = tempStrings3.Split('\n');
+            // Each collected command ends with a newline, so the empty entries are dropped and
+            // one command stays per entry. An empty collection skips the loop below.
+            string[] disconnectdevice = tempStrings3.Split(
+                new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
             SelfLog("Ghost Devices count:" + disconnectdevice.Count());
 
             if (tempStrings3.Length > 0)
