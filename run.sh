@@ -17,7 +17,6 @@ if [ -z "$systemroot" ]; then
     export systemroot="$TEMP/windows"
     mkdir -p "$systemroot/INF"
 fi
-export systemroot
 if [ -z "$DISPLAY" ]; then
     # Left up: the copy that the program starts in %TEMP% outlives this process.
     n=90
