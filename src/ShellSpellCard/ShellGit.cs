@@ -51,6 +51,9 @@ namespace ShellSpellCard
             pc.StartInfo.RedirectStandardOutput = true;
             pc.StartInfo.CreateNoWindow = true;
             pc.Start();
+            // The error stream is drained in the background and dropped, so a command that writes
+            // much to it can't fill the pipe and block before ReadToEnd returns.
+            pc.BeginErrorReadLine();
 
             // The command and "exit" are both queued before reading, so ReadToEnd returns once cmd
             // quits.

@@ -23,6 +23,11 @@ namespace UninstallDrivers
         private static System.Threading.ReaderWriterLockSlim LogWriteLock =
             new System.Threading.ReaderWriterLockSlim();
 
+        // devcon64.exe runs with this process's rights, so it is written to the Windows folder,
+        // which only administrators can change, and not to the user's %TEMP%.
+        private static readonly string DevconPath = Path.GetFullPath(Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.Windows), "devcon64.exe"));
+
         // Update state definition for the module firmware update
         public enum ModuleUpdateState
         {
@@ -360,11 +365,15 @@ namespace UninstallDrivers
 
         /// <summary>
         /// Only subdirectories are deleted; files directly inside the given folder stay. A missing
-        /// folder throws.
+        /// folder, such as one that was already deleted, is left as it is.
         /// </summary>
         public void ForceDeletePath(string srcpath)
         {
             DirectoryInfo dir = new DirectoryInfo(srcpath);
+            if (!dir.Exists)
+            {
+                return;
+            }
             DirectoryInfo[] dirinfos = dir.GetDirectories();
             for (int j = 0; j < dirinfos.Length; j++)
             {
@@ -532,7 +541,8 @@ namespace UninstallDrivers
             }
             catch (Exception e)
             {
-                SelfLog(e.ToString());
+                // Not SelfLog: it would call WriteLog again while the lock is held.
+                Debug.WriteLine(e.ToString());
                 return;
             }
             finally
@@ -551,8 +561,8 @@ namespace UninstallDrivers
                = tempShellGit.RunCmd(tempStrings).Replace("\r", "").Split('\n');
             string tempStrings2 = "";
 
-            // The executable path is quoted because the startup folder may contain spaces.
-            tempStrings2 = "\"" + Application.StartupPath + "\\devcon64.exe\"";
+            // The executable path is quoted because its folder may contain spaces.
+            tempStrings2 = "\"" + DevconPath + "\"";
             // Each command first changes to the startup folder, then removes one hardware ID. The
             // IDs are quoted because '&' would otherwise split the line in cmd.
             tempStrings
@@ -975,7 +985,7 @@ namespace UninstallDrivers
             }
 
             // 3. wait, then delete again by cmd
-            String tempCmdStrings = "timeout /t 3\nrd /f /s /q " + "\"%SystemRoot%\\Mellalor Inc\"";
+            String tempCmdStrings = "timeout /t 3\nrd /s /q " + "\"%SystemRoot%\\Mellalor Inc\"";
             shellGit.RunCmd(tempCmdStrings);
             SelfLog("Delete MellaLor Again");
             System.Threading.Thread.Sleep(1000);
@@ -1020,7 +1030,7 @@ namespace UninstallDrivers
             }
 
             // wait, then delete again by cmd
-            String tempCmdStrings = "timeout /t 3\nrd /f /s /q " + "\"%SystemRoot%\\Mellalor Inc\\T62M-EA\"";
+            String tempCmdStrings = "timeout /t 3\nrd /s /q " + "\"%SystemRoot%\\Mellalor Inc\\T62M-EA\"";
             shellGit.RunCmd(tempCmdStrings);
             SelfLog("Delete T62M-EA Again");
             System.Threading.Thread.Sleep(1000);
@@ -1086,7 +1096,7 @@ namespace UninstallDrivers
             string tempStrings3 = "";
 
 
-            tempStrings3 = "\"" + Application.StartupPath + "\\devcon64.exe\"";
+            tempStrings3 = "\"" + DevconPath + "\"";
 
 
 
@@ -1094,10 +1104,10 @@ namespace UninstallDrivers
             //this method in visual studio debug will cause error. 
             try
             {
-                // devcon64.exe is written next to the running executable. The devcon commands
+                // devcon64.exe is written to the Windows folder (DevconPath). The devcon commands
                 // below rely on it, and a failure here is only logged.
                 File.WriteAllBytes(
-            Application.StartupPath + "\\devcon64.exe",
+            DevconPath,
                 UninstallDrivers.Properties.Resources.devcon64);
             }
             catch (Exception ex)
@@ -1227,11 +1237,11 @@ namespace UninstallDrivers
                 }
             }
             System.Threading.Thread.Sleep(500);
-            if (File.Exists(Application.StartupPath + "\\devcon64.exe"))
+            if (File.Exists(DevconPath))
             {
                 try
                 {
-                    File.Delete(Application.StartupPath + "\\devcon64.exe");
+                    File.Delete(DevconPath);
                 }
                 catch (Exception ex)
                 {

@@ -20,6 +20,12 @@ namespace UninstallDrivers.Tests
             Assert.Contains("Usage:", windows.Output);
             Assert.Contains("[-h | --help] [-f | --force]", windows.Output);
             Assert.DoesNotContain("-force]", windows.Output.Replace("--force]", ""));
+
+            // A log that can't be appended to is skipped, and the help is still printed.
+            StandInWindows noLog = new StandInWindows();
+            Directory.CreateDirectory(Path.Combine(noLog.Temp, "uninstall.log"));
+            Assert.Equal(0, noLog.Run("--help"));
+            Assert.Contains("Usage:", noLog.Output);
         }
 
         [Fact]
@@ -79,11 +85,13 @@ namespace UninstallDrivers.Tests
             Assert.DoesNotContain("oem4.inf", cmds);
             Assert.Contains("devcon64.exe\" remove \"USB\\VID_3591&PID_90E2&MI_06\"", cmds);
             Assert.Contains("devcon64.exe\" /r rescan", cmds);
+            // Written to the Windows folder, which under Mono is the working folder, not to TEMP.
+            Assert.Contains("\"" + Path.Combine(windows.SystemRoot, "devcon64.exe") + "\" /r rescan", cmds);
             Assert.Contains("pnputil /remove-device \"USB\\VID_3591&PID_90E2&MI_03\\6&1a&0&0003\"\n", cmds);
             Assert.Contains("pnputil /remove-device \"SWD\\MBAE\\ghost\"\n", cmds);
             Assert.DoesNotContain("VID_1234", cmds);
             Assert.Contains("Ghost Devices count:2", windows.Log);
-            Assert.False(File.Exists(Path.Combine(windows.Temp, "devcon64.exe")));
+            Assert.False(File.Exists(Path.Combine(windows.SystemRoot, "devcon64.exe")));
             Assert.False(Directory.Exists(Path.Combine(windows.SystemRoot, "Mellalor Inc")));
         }
 

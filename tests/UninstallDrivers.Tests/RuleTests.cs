@@ -1,6 +1,9 @@
+using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using AbsDelSpellCard;
+using ShellSpellCard;
 using Xunit;
 
 namespace UninstallDrivers.Tests
@@ -69,6 +72,33 @@ namespace UninstallDrivers.Tests
 
             Assert.Equal(-1 & 0xff, windows.Run("-s"));
             Assert.Contains("UninstallDrivers.exe failed.", windows.Log);
+        }
+
+        [Fact]
+        public void RunCmdReturnsWhenTheCommandWritesMuchToItsErrorStream()
+        {
+            // bash under the name cmd.exe, first on PATH, runs the lines that RunCmd sends.
+            string folder = StandInWindows.NewFolder();
+            File.Copy("/bin/bash", Path.Combine(folder, "cmd.exe"));
+            string path = Environment.GetEnvironmentVariable("PATH");
+            string temp = Environment.GetEnvironmentVariable("TEMP");
+            Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
+            // Without MONO_IOMAP the log "TEMP\uninstall.log" is one file in this folder.
+            Environment.SetEnvironmentVariable("TEMP", Path.Combine(folder, "log"));
+            try
+            {
+                string output = null;
+                Thread run = new Thread(() => output = new ShellGit().RunCmd("seq 200000 >&2; echo done #"));
+                run.IsBackground = true;
+                run.Start();
+                Assert.True(run.Join(30000));
+                Assert.Contains("done", output);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                Environment.SetEnvironmentVariable("TEMP", temp);
+            }
         }
 
         [Fact]
