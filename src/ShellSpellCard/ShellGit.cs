@@ -28,7 +28,6 @@ namespace ShellSpellCard
                 // Entering inside the try means a failed enter would still reach ExitWriteLock in
                 // finally.
                 LogWriteLock.EnterWriteLock();
-                var timeStamp = DateTime.Now;
                 File.AppendAllText(logFilePath, logContent);
             }
             catch (Exception)

@@ -110,7 +110,6 @@ namespace UninstallDrivers
                 Environment.Exit(-3);
                 return;
             }
-            AbdDelGit abdDelGit = new AbdDelGit();
             //becasue icon is setting
             this.Opacity = 0;
             this.ShowInTaskbar = false;
@@ -402,7 +401,6 @@ namespace UninstallDrivers
             {
                 // Substring throws when the keyword is longer than the string, so the outer catch
                 // returns false. For example, "INF" against "INFO" gives false.
-                str.Substring(0, keyword.Length);
                 if (str.Substring(0, keyword.Length) == keyword)
                 {
                     try
@@ -494,7 +492,7 @@ namespace UninstallDrivers
                                 TcUninstallerFlag
                                     .TC_UNINSTALLER_FLAG_SILENTMODE))
                             {
-                                MessageBox.Show(e.Message.ToString());
+                                MessageBox.Show(e.Message);
                             }
                         }
                         //When the kill process has exited,
@@ -505,7 +503,7 @@ namespace UninstallDrivers
                                 TcUninstallerFlag
                                     .TC_UNINSTALLER_FLAG_SILENTMODE))
                             {
-                                MessageBox.Show(e.Message.ToString());
+                                MessageBox.Show(e.Message);
                             }
                         }
                         return true;
@@ -536,7 +534,6 @@ namespace UninstallDrivers
                 // The lock is taken inside the try, so finally releases it on every path,
                 // including a failed append.
                 LogWriteLock.EnterWriteLock();
-                DateTime datetime = DateTime.Now;
                 File.AppendAllText(logFilePath, logContent);
             }
             catch (Exception e)
@@ -557,77 +554,75 @@ namespace UninstallDrivers
             SelfLog("[Function]delete_remain_devices_connected");
             ShellSpellCard.ShellGit tempShellGit = new ShellSpellCard.ShellGit();
             string tempStrings = "pnputil /enum-devices /connected";
-            string[] tempOnlineDeviceString
-               = tempShellGit.RunCmd(tempStrings).Replace("\r", "").Split('\n');
-            string tempStrings2 = "";
+            tempShellGit.RunCmd(tempStrings);
 
             // The executable path is quoted because its folder may contain spaces.
-            tempStrings2 = "\"" + DevconPath + "\"";
+            string tempStrings2 = "\"" + DevconPath + "\"";
             // Each command first changes to the startup folder, then removes one hardware ID. The
             // IDs are quoted because '&' would otherwise split the line in cmd.
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"MBFW\\{CDD821CA-A5E2-1FFF-386F-68D9146DEAAE}\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_3591&PID_90E2&MI_06\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_3591&PID_90E2&MI_07\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_3591&PID_90E2&MI_0b\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_3591&PID_90E2&MI_03\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_3591&PID_90E2&MI_05\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_3591&PID_90E2&MI_08\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_3591&PID_90E2&MI_09\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_3591&PID_90E2&MI_0C\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_3591&PID_90E2&MI_20\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_3591&PID_90E2\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
@@ -635,37 +630,37 @@ namespace UninstallDrivers
             // to.
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"{7DCB3244-C836-4A0C-A1E9-BD68D385AA2B}\\QcGnss_Mellalor\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"{7DCB3244-C836-4A0C-A1E9-BD68D385AA2B}\\QcPsAutoReg_Mellalor\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"{7DCB3244-C836-4A0C-A1E9-BD68D385AA2B}\\Qc5GNRCoexMgr_Mellalor\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"{7DCB3244-C836-4A0C-A1E9-BD68D385AA2B}\\QcMbbNetAdapter_Mellalor\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"{3a4d657c-0a42-4501-9627-ba1b76ffc39d}\\QcUde_Mellalor\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"{3a4d657c-0a42-4501-9627-ba1b76ffc39d}\\QcQmux_Mellalor\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
@@ -673,74 +668,74 @@ namespace UninstallDrivers
             // prefix is removed.
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"PCI\\VEN_17CB&DEV_0308*\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             // addded support for T62M
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_3591&PID_901F&MI_00\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_3591&PID_901F&MI_01\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_3591&PID_901F&MI_02\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_3591&PID_901F&MI_03\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_3591&PID_901F&MI_04\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_3591&PID_901F&MI_05\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_3591&PID_901F\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_05C6&PID_901F&MI_00\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_05C6&PID_901F&MI_01\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_05C6&PID_901F&MI_02\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2.ToString()
+                + tempStrings2
                 + " remove \"USB\\VID_05C6&PID_9008\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
@@ -1093,10 +1088,9 @@ namespace UninstallDrivers
             ShellSpellCard.ShellGit shellGit = new ShellSpellCard.ShellGit();
             InfSpellCard.InfGit infGit = new InfSpellCard.InfGit();
             AbsDelSpellCard.AbdDelGit abdDelGit = new AbdDelGit();
-            string tempStrings3 = "";
+            string tempStrings3 = "\"" + DevconPath + "\"";
 
 
-            tempStrings3 = "\"" + DevconPath + "\"";
 
 
 
