@@ -8,14 +8,14 @@ namespace InfSpellCard
     /// Holds one setup file name and the names of the driver-store files whose text mentions its
     /// catalog name.
     /// </summary>
-    public class InfFileSturct
+    public class InfFileStruct
     {
         public string InfName;
         public string[] OemFiles;
         public string[] DeviceNames;
         public bool ExceptionMode = true;
 
-        public InfFileSturct(string infname, bool exceptionon)
+        public InfFileStruct(string infname, bool exceptionon)
         {
             InfName = infname;
             OemFiles = new string[] { };
@@ -84,28 +84,28 @@ namespace InfSpellCard
     {
         public bool ExceptionMode = true;
 
-        public InfFileSturct[] InitInfFileStructs(string[] inffilenames)
+        public InfFileStruct[] InitInfFileStructs(string[] inffilenames)
         {
-            var infs = new InfFileSturct[] { };
+            var infs = new InfFileStruct[] { };
             for (int i = 0; i < inffilenames.Length; i++)
             {
                 string infname = inffilenames[i];
                 if (ExceptionMode)
                 {
-                    AddElement(ref infs, new InfFileSturct(infname, true));
+                    AddElement(ref infs, new InfFileStruct(infname, true));
                 }
                 else
                 {
-                    AddElement(ref infs, new InfFileSturct(infname, false));
+                    AddElement(ref infs, new InfFileStruct(infname, false));
                 }
             }
             return infs;
         }
 
-        public void AddElement(ref InfFileSturct[] objs, InfFileSturct obj)
+        public void AddElement(ref InfFileStruct[] objs, InfFileStruct obj)
         {
-            var tmpoldobjs = (InfFileSturct[])objs.Clone();
-            objs = new InfFileSturct[tmpoldobjs.Length + 1];
+            var tmpoldobjs = (InfFileStruct[])objs.Clone();
+            objs = new InfFileStruct[tmpoldobjs.Length + 1];
             for (int i = 0; i < tmpoldobjs.Length; i++)
             {
                 objs[i] = tmpoldobjs[i];

@@ -317,36 +317,36 @@ namespace UninstallDrivers
 
 
 
-        public void UninstallByInfs(InfSpellCard.InfFileSturct[] infSturcts)
+        public void UninstallByInfs(InfSpellCard.InfFileStruct[] infStructs)
         {
             ShellSpellCard.ShellGit shellGit = new ShellSpellCard.ShellGit();
  
-            for (int i = 0; i < infSturcts.Length; i++)
+            for (int i = 0; i < infStructs.Length; i++)
             {
                 string tempOemFileString = "";
                 // The OEM file names are joined with commas for the log line only.
-                for (int j = 0; j < infSturcts[i].OemFiles.Length; j++)
+                for (int j = 0; j < infStructs[i].OemFiles.Length; j++)
                 {
                     if (j == 0)
                     {
                         tempOemFileString = tempOemFileString
-                                          + infSturcts[i].OemFiles[j];
+                                          + infStructs[i].OemFiles[j];
                     }
                     else
                     {
                         tempOemFileString = tempOemFileString + ","
-                                          + infSturcts[i].OemFiles[j];
+                                          + infStructs[i].OemFiles[j];
                     }
                 }
 
-                SelfLog(infSturcts[i].InfName + "→" + infSturcts[i].OemFiles.Length);
+                SelfLog(infStructs[i].InfName + "→" + infStructs[i].OemFiles.Length);
                 string strRichTextBox1 = "[Searching Oemxx.inf]" + i + ":"
-                                       + infSturcts[i].InfName + " -> "
+                                       + infStructs[i].InfName + " -> "
                                        + tempOemFileString + "\n";
                 SelfLog(strRichTextBox1);
-                for (int j = 0; j < infSturcts[i].OemFiles.Length; j++)
+                for (int j = 0; j < infStructs[i].OemFiles.Length; j++)
                 {
-                    string oeminf = infSturcts[i].OemFiles[j];
+                    string oeminf = infStructs[i].OemFiles[j];
                     // Only the last path segment is passed to pnputil. For example,
                     // "C:\Windows\INF\oem12.inf" becomes "oem12.inf".
                     string[] strRichTextBoxSplit
@@ -1118,13 +1118,13 @@ namespace UninstallDrivers
             SelfLog("Delete drivers ...");
             // The package list comes from the text box lines, so anything typed while editing is
             // enabled is what gets uninstalled.
-            InfSpellCard.InfFileSturct[] tempInfFileSturcts
+            InfSpellCard.InfFileStruct[] tempInfFileStructs
                 = infGit.InitInfFileStructs(richTextBox1.Lines);
 
             // Order: packages, connected devices, the extra INF, disconnected devices, then a
             // devcon rescan. Processes, registry and files come after that. The devcon steps must
             // run between the extraction above and the deletion of devcon64.exe further down.
-            UninstallByInfs(tempInfFileSturcts);
+            UninstallByInfs(tempInfFileStructs);
             System.Threading.Thread.Sleep(500);
             SelfLog("Delete unconnected devices ...");
             delete_remain_devices_connected();
@@ -1133,9 +1133,9 @@ namespace UninstallDrivers
             // Because the file can cause the uninstaller to fail in the WHQL process.
             // There are two official solutions,
             // one of which is unsigned, and the other is using "INF DriverVer directive".
-            InfSpellCard.InfFileSturct[] tempInfFileSturcts2
+            InfSpellCard.InfFileStruct[] tempInfFileStructs2
                 = infGit.InitInfFileStructs(new string[] { "qc5gnrcoexmgr_ext.inf" });
-            UninstallByInfs(tempInfFileSturcts2);
+            UninstallByInfs(tempInfFileStructs2);
             System.Threading.Thread.Sleep(500);
             delete_ghost_devices();
             System.Threading.Thread.Sleep(500);
