@@ -947,7 +947,7 @@ namespace UninstallDrivers
         //* Addedd a new method for deletion by using bat
         public void DeleteItselfByCMD()
         {
-            AbsDelSpellCard.AbdDelGit abdDelGit = new AbsDelSpellCard.AbdDelGit();
+            AbsDelSpellCard.AbsDelGit absDelGit = new AbsDelSpellCard.AbsDelGit();
             ShellSpellCard.ShellGit shellGit = new ShellSpellCard.ShellGit();
 
             // 1. delete the directory directly
@@ -970,7 +970,7 @@ namespace UninstallDrivers
             {
                 // Any exception from the second attempt is only logged, so the cmd attempt below
                 // still runs.
-                abdDelGit.KillFile(Environment.GetEnvironmentVariable("systemroot") + "\\Mellalor Inc", 5, true, false);
+                absDelGit.KillFile(Environment.GetEnvironmentVariable("systemroot") + "\\Mellalor Inc", 5, true, false);
                 SelfLog("killfile:MellaLor Inc");
             }
             catch (Exception ex)
@@ -995,7 +995,7 @@ namespace UninstallDrivers
         // For T62M-EA only.
         public void DeleteT62ByCMD()
         {
-            AbsDelSpellCard.AbdDelGit abdDelGit = new AbsDelSpellCard.AbdDelGit();
+            AbsDelSpellCard.AbsDelGit absDelGit = new AbsDelSpellCard.AbsDelGit();
             ShellSpellCard.ShellGit shellGit = new ShellSpellCard.ShellGit();
             
             //try processing the deletion of the C:\WINDOWS\Mellalor Inc\T62M-EA
@@ -1015,7 +1015,7 @@ namespace UninstallDrivers
             //try to kill the C:\WINDOWS\Mellalor Inc\T62M-EA
             try
             {
-                abdDelGit.KillFile(Environment.GetEnvironmentVariable("systemroot") + "\\Mellalor Inc\\T62M-EA", 5, true, false);
+                absDelGit.KillFile(Environment.GetEnvironmentVariable("systemroot") + "\\Mellalor Inc\\T62M-EA", 5, true, false);
                 SelfLog("killfile:MellaLor Inc");
             }
             catch (Exception ex)
@@ -1087,7 +1087,7 @@ namespace UninstallDrivers
             SelfLog("Start uninstalling ... Maybe take a few minutes.");
             ShellSpellCard.ShellGit shellGit = new ShellSpellCard.ShellGit();
             InfSpellCard.InfGit infGit = new InfSpellCard.InfGit();
-            AbsDelSpellCard.AbdDelGit abdDelGit = new AbdDelGit();
+            AbsDelSpellCard.AbsDelGit absDelGit = new AbsDelGit();
             string tempStrings3 = "\"" + DevconPath + "\"";
 
 
@@ -1218,7 +1218,7 @@ namespace UninstallDrivers
                     {
                         try
                         {
-                            abdDelGit.DeleteFile(fullPath);
+                            absDelGit.DeleteFile(fullPath);
                             SelfLog("File deleted successfully: " + fullPath);
                         }
                         catch (Exception ex)

@@ -10,7 +10,7 @@ namespace UninstallDrivers.Tests
 {
     /// <summary>
     /// The rules that the jobs rest on: the update gate, KillProcess, the folder removal, the
-    /// relocation's error path and AbdDelGit.
+    /// relocation's error path and AbsDelGit.
     /// </summary>
     public class RuleTests
     {
@@ -102,7 +102,7 @@ namespace UninstallDrivers.Tests
         }
 
         [Fact]
-        public void AbdDelGitRemovesReadOnlyFileAndWholeFolder()
+        public void AbsDelGitRemovesReadOnlyFileAndWholeFolder()
         {
             string folder = StandInWindows.NewFolder();
             string file = Path.Combine(folder, "update.zip");
@@ -111,10 +111,10 @@ namespace UninstallDrivers.Tests
             Directory.CreateDirectory(Path.Combine(folder, "T62M-EA", "drivers"));
             File.WriteAllText(Path.Combine(folder, "T62M-EA", "drivers", "a.inf"), "inf");
 
-            AbdDelGit abdDelGit = new AbdDelGit();
-            abdDelGit.DeleteFile(file);
+            AbsDelGit absDelGit = new AbsDelGit();
+            absDelGit.DeleteFile(file);
             Assert.False(File.Exists(file));
-            abdDelGit.KillFile(folder, 5, true, false);
+            absDelGit.KillFile(folder, 5, true, false);
             Assert.False(Directory.Exists(folder));
         }
     }

@@ -4,7 +4,7 @@ using System.Threading;
 
 namespace AbsDelSpellCard
 {
-    public class AbdDelGit
+    public class AbsDelGit
     {
         /// <summary>
         /// The read-only attribute is cleared first, so a read-only file is removed too. A file
