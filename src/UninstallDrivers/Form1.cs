@@ -395,7 +395,7 @@ namespace UninstallDrivers
             return false; //Not variable letters false is returned
         }
         //Determine if the string contains a keyword.
-        public bool HoleContain(string str, string keyword)
+        public bool WholeContain(string str, string keyword)
         {
             try
             {
@@ -463,7 +463,7 @@ namespace UninstallDrivers
 
 
         /// <summary>
-        /// The match is case-insensitive and must be a whole word as judged by HoleContain. The
+        /// The match is case-insensitive and must be a whole word as judged by WholeContain. The
         /// method returns after the first match, so at most one process is killed per call, and it
         /// returns true even when the kill throws.
         /// </summary>
@@ -474,7 +474,7 @@ namespace UninstallDrivers
                 if ((p.ProcessName.ToUpper()).Contains(
                     strProcessesByName.ToUpper()))
                 {
-                    if (HoleContain(
+                    if (WholeContain(
                             p.ProcessName.ToUpper(), strProcessesByName.ToUpper()))
                     {
                         try
