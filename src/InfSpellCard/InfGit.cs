@@ -59,8 +59,8 @@ namespace InfSpellCard
                 {
                     var fullpath = oeminfs[i];
                     // Keeps only the file name, e.g. "C:\Windows\INF\oem12.inf" gives "oem12.inf".
-                    var lastdirnname = fullpath.Replace("\\", "\x7f").Split('\x7f')[fullpath.Replace("\\", "\x7f").Split('\x7f').Length - 1];
-                    AddElement(ref oems, lastdirnname);
+                    var filename = fullpath.Replace("\\", "\x7f").Split('\x7f')[fullpath.Replace("\\", "\x7f").Split('\x7f').Length - 1];
+                    AddElement(ref oems, filename);
                 }
             }
             return oems;

@@ -340,19 +340,19 @@ namespace UninstallDrivers
                 }
 
                 SelfLog(infStructs[i].InfName + "→" + infStructs[i].OemFiles.Length);
-                string strRichTextBox1 = "[Searching Oemxx.inf]" + i + ":"
+                string searchLogLine = "[Searching Oemxx.inf]" + i + ":"
                                        + infStructs[i].InfName + " -> "
                                        + tempOemFileString + "\n";
-                SelfLog(strRichTextBox1);
+                SelfLog(searchLogLine);
                 for (int j = 0; j < infStructs[i].OemFiles.Length; j++)
                 {
                     string oeminf = infStructs[i].OemFiles[j];
                     // Only the last path segment is passed to pnputil. For example,
                     // "C:\Windows\INF\oem12.inf" becomes "oem12.inf".
-                    string[] strRichTextBoxSplit
+                    string[] oemPathParts
                           = oeminf.Replace("\\", "\x7F").Split('\x7F');
-                    string strOemFile = strRichTextBoxSplit[
-                                        strRichTextBoxSplit.Length - 1];
+                    string strOemFile = oemPathParts[
+                                        oemPathParts.Length - 1];
                     oeminf = "pnputil /delete-driver "
                                     + strOemFile +" /uninstall";
                     SelfLog(shellGit.RunCmd(oeminf));
@@ -557,72 +557,72 @@ namespace UninstallDrivers
             tempShellGit.RunCmd(tempStrings);
 
             // The executable path is quoted because its folder may contain spaces.
-            string tempStrings2 = "\"" + DevconPath + "\"";
+            string quotedDevconPath = "\"" + DevconPath + "\"";
             // Each command first changes to the startup folder, then removes one hardware ID. The
             // IDs are quoted because '&' would otherwise split the line in cmd.
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"MBFW\\{CDD821CA-A5E2-1FFF-386F-68D9146DEAAE}\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_3591&PID_90E2&MI_06\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_3591&PID_90E2&MI_07\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_3591&PID_90E2&MI_0b\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_3591&PID_90E2&MI_03\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_3591&PID_90E2&MI_05\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_3591&PID_90E2&MI_08\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_3591&PID_90E2&MI_09\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_3591&PID_90E2&MI_0C\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_3591&PID_90E2&MI_20\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_3591&PID_90E2\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
@@ -630,37 +630,37 @@ namespace UninstallDrivers
             // to.
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"{7DCB3244-C836-4A0C-A1E9-BD68D385AA2B}\\QcGnss_Mellalor\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"{7DCB3244-C836-4A0C-A1E9-BD68D385AA2B}\\QcPsAutoReg_Mellalor\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"{7DCB3244-C836-4A0C-A1E9-BD68D385AA2B}\\Qc5GNRCoexMgr_Mellalor\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"{7DCB3244-C836-4A0C-A1E9-BD68D385AA2B}\\QcMbbNetAdapter_Mellalor\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"{3a4d657c-0a42-4501-9627-ba1b76ffc39d}\\QcUde_Mellalor\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"{3a4d657c-0a42-4501-9627-ba1b76ffc39d}\\QcQmux_Mellalor\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
@@ -668,74 +668,74 @@ namespace UninstallDrivers
             // prefix is removed.
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"PCI\\VEN_17CB&DEV_0308*\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             // addded support for T62M
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_3591&PID_901F&MI_00\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_3591&PID_901F&MI_01\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_3591&PID_901F&MI_02\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_3591&PID_901F&MI_03\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_3591&PID_901F&MI_04\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_3591&PID_901F&MI_05\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_3591&PID_901F\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_05C6&PID_901F&MI_00\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_05C6&PID_901F&MI_01\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_05C6&PID_901F&MI_02\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
             tempStrings
                 = "cd \""+ Application.StartupPath + "\"\n"
-                + tempStrings2
+                + quotedDevconPath
                 + " remove \"USB\\VID_05C6&PID_9008\"\n"
                 ;
             tempShellGit.RunCmd(tempStrings);
@@ -750,7 +750,7 @@ namespace UninstallDrivers
             string tempStrings = "pnputil /enum-devices /disconnected";
             string[] tempdisconnectdevice
                 = tempShellGit.RunCmd(tempStrings).Replace("\r", "").Split('\n');
-            string tempStrings3 = "";
+            string ghostDeviceCommands = "";
 
             // 2024.12.06 added support for T62M
             for (int i = 0; i < tempdisconnectdevice.Length; i++)
@@ -763,8 +763,8 @@ namespace UninstallDrivers
                     if (tempdisconnectdevice[i].Contains("90E2")
                         || tempdisconnectdevice[i].Contains("901F"))
                     {
-                        tempStrings3
-                            = tempStrings3 + "pnputil /remove-device \""
+                        ghostDeviceCommands
+                            = ghostDeviceCommands + "pnputil /remove-device \""
                             + tempdisconnectdevice[i].Replace(tempdisconnectdevice[i].Replace("USB\\VID_3591&PID_90", "\x7F").Split('\x7F')[0], "")
                             + "\"\n";
                         continue;
@@ -773,118 +773,118 @@ namespace UninstallDrivers
                 if (tempdisconnectdevice[i].Contains(
                     "{7DCB3244-C836-4A0C-A1E9-BD68D385AA2B}\\QcGnss_Mellalor"))
                 {
-                    tempStrings3
-                        = tempStrings3 + "pnputil /remove-device \""
+                    ghostDeviceCommands
+                        = ghostDeviceCommands + "pnputil /remove-device \""
                         + tempdisconnectdevice[i].Replace(tempdisconnectdevice[i].Replace("{7DCB3244-C836-4A0C-A1E9-BD68D385AA2B}\\QcGnss_Mellalor", "\x7F").Split('\x7F')[0], "")
                         + "\"\n";
                 }
                 else if (tempdisconnectdevice[i].Contains(
                     "{7DCB3244-C836-4A0C-A1E9-BD68D385AA2B}\\QcPsAutoReg_Mellalor"))
                 {
-                    tempStrings3
-                        = tempStrings3 + "pnputil /remove-device \""
+                    ghostDeviceCommands
+                        = ghostDeviceCommands + "pnputil /remove-device \""
                         + tempdisconnectdevice[i].Replace(tempdisconnectdevice[i].Replace("{7DCB3244-C836-4A0C-A1E9-BD68D385AA2B}\\QcPsAutoReg_Mellalor", "\x7F").Split('\x7F')[0], "")
                         + "\"\n";
                 }
                 else if (tempdisconnectdevice[i].Contains(
                     "{7DCB3244-C836-4A0C-A1E9-BD68D385AA2B}\\Qc5GNRCoexMgr_Mellalor"))
                 {
-                    tempStrings3
-                        = tempStrings3 + "pnputil /remove-device \""
+                    ghostDeviceCommands
+                        = ghostDeviceCommands + "pnputil /remove-device \""
                         + tempdisconnectdevice[i].Replace(tempdisconnectdevice[i].Replace("{7DCB3244-C836-4A0C-A1E9-BD68D385AA2B}\\Qc5GNRCoexMgr_Mellalor", "\x7F").Split('\x7F')[0], "")
                         + "\"\n";
                 }
                 else if (tempdisconnectdevice[i].Contains(
                     "{7DCB3244-C836-4A0C-A1E9-BD68D385AA2B}\\QcMbbNetAdapter_Mellalor"))
                 {
-                    tempStrings3
-                        = tempStrings3 + "pnputil /remove-device \""
+                    ghostDeviceCommands
+                        = ghostDeviceCommands + "pnputil /remove-device \""
                         + tempdisconnectdevice[i].Replace(tempdisconnectdevice[i].Replace("{7DCB3244-C836-4A0C-A1E9-BD68D385AA2B}\\QcMbbNetAdapter_Mellalor", "\x7F").Split('\x7F')[0], "")
                         + "\"\n";
                 }
                 else if (tempdisconnectdevice[i].Contains(
                     "{3a4d657c-0a42-4501-9627-ba1b76ffc39d}\\QcUde_Mellalor"))
                 {
-                    tempStrings3
-                        = tempStrings3 + "pnputil /remove-device \""
+                    ghostDeviceCommands
+                        = ghostDeviceCommands + "pnputil /remove-device \""
                         + tempdisconnectdevice[i].Replace(tempdisconnectdevice[i].Replace("{3a4d657c-0a42-4501-9627-ba1b76ffc39d}\\QcUde_Mellalor", "\x7F").Split('\x7F')[0], "")
                         + "\"\n";
                 }
                 else if (tempdisconnectdevice[i].Contains(
                     "{3a4d657c-0a42-4501-9627-ba1b76ffc39d}\\QcQmux_Mellalor"))
                 {
-                    tempStrings3
-                        = tempStrings3 + "pnputil /remove-device \""
+                    ghostDeviceCommands
+                        = ghostDeviceCommands + "pnputil /remove-device \""
                         + tempdisconnectdevice[i].Replace(tempdisconnectdevice[i].Replace("{3a4d657c-0a42-4501-9627-ba1b76ffc39d}\\QcQmux_Mellalor", "\x7F").Split('\x7F')[0], "")
                         + "\"\n";
                 }
                 else if (tempdisconnectdevice[i].Contains(
                     "PCI\\VEN_17CB&DEV_030"))
                 {
-                    tempStrings3
-                        = tempStrings3 + "pnputil /remove-device \""
+                    ghostDeviceCommands
+                        = ghostDeviceCommands + "pnputil /remove-device \""
                         + tempdisconnectdevice[i].Replace(tempdisconnectdevice[i].Replace("PCI\\VEN_17CB&DEV_030", "\x7F").Split('\x7F')[0], "")
                         + "\"\n";
                 }
                 else if (tempdisconnectdevice[i].Contains(
                     "USB\\ROOT_HUB30"))
                 {
-                    tempStrings3
-                        = tempStrings3 + "pnputil /remove-device \""
+                    ghostDeviceCommands
+                        = ghostDeviceCommands + "pnputil /remove-device \""
                         + tempdisconnectdevice[i].Replace(tempdisconnectdevice[i].Replace("USB\\ROOT_HUB30", "\x7F").Split('\x7F')[0], "")
                         + "\"\n";
                 }
                 else if (tempdisconnectdevice[i].Contains(
                     "SWD\\SMSDEVICE"))
                 {
-                    tempStrings3
-                        = tempStrings3 + "pnputil /remove-device \""
+                    ghostDeviceCommands
+                        = ghostDeviceCommands + "pnputil /remove-device \""
                         + tempdisconnectdevice[i].Replace(tempdisconnectdevice[i].Replace("SWD\\SMSDEVICE", "\x7F").Split('\x7F')[0], "")
                         + "\"\n";
                 }
                 else if (tempdisconnectdevice[i].Contains(
                     "SWD\\MBAE"))
                 {
-                    tempStrings3
-                        = tempStrings3 + "pnputil /remove-device \""
+                    ghostDeviceCommands
+                        = ghostDeviceCommands + "pnputil /remove-device \""
                         + tempdisconnectdevice[i].Replace(tempdisconnectdevice[i].Replace("SWD\\MBAE", "\x7F").Split('\x7F')[0], "")
                         + "\"\n";
                 }
                 else if (tempdisconnectdevice[i].Contains(
                     "SWD\\UICCISO"))
                 {
-                    tempStrings3
-                        = tempStrings3 + "pnputil /remove-device \""
+                    ghostDeviceCommands
+                        = ghostDeviceCommands + "pnputil /remove-device \""
                         + tempdisconnectdevice[i].Replace(tempdisconnectdevice[i].Replace("SWD\\UICCISO", "\x7F").Split('\x7F')[0], "")
                         + "\"\n";
                 }
                 else if (tempdisconnectdevice[i].Contains(
                     "SWD\\RADIO"))
                 {
-                    tempStrings3
-                        = tempStrings3 + "pnputil /remove-device \""
+                    ghostDeviceCommands
+                        = ghostDeviceCommands + "pnputil /remove-device \""
                         + tempdisconnectdevice[i].Replace(tempdisconnectdevice[i].Replace("SWD\\RADIO", "\x7F").Split('\x7F')[0], "")
                         + "\"\n";
                 }
                 else if (tempdisconnectdevice[i].Contains(
                     "SWD\\MBFW"))
                 {
-                    tempStrings3
-                        = tempStrings3 + "pnputil /remove-device \""
+                    ghostDeviceCommands
+                        = ghostDeviceCommands + "pnputil /remove-device \""
                         + tempdisconnectdevice[i].Replace(tempdisconnectdevice[i].Replace("SWD\\MBFW", "\x7F").Split('\x7F')[0], "")
                         + "\"\n";
                 }
             }
             // Each collected command ends with a newline, so the empty entries are dropped and
             // one command stays per entry. An empty collection skips the loop below.
-            string[] disconnectdevice = tempStrings3.Split(
+            string[] ghostDeviceCmdlines = ghostDeviceCommands.Split(
                 new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-            SelfLog("Ghost Devices count:" + disconnectdevice.Count());
+            SelfLog("Ghost Devices count:" + ghostDeviceCmdlines.Count());
 
-            if (tempStrings3.Length > 0)
+            if (ghostDeviceCommands.Length > 0)
             {
                 //uninstaller while running stop it
-                foreach (string cmdline in disconnectdevice)
+                foreach (string cmdline in ghostDeviceCmdlines)
                 {
                     SelfLog("execute command -> " + cmdline.Trim());
                     tempShellGit.RunCmd(cmdline.Trim());
@@ -1088,7 +1088,7 @@ namespace UninstallDrivers
             ShellSpellCard.ShellGit shellGit = new ShellSpellCard.ShellGit();
             InfSpellCard.InfGit infGit = new InfSpellCard.InfGit();
             AbsDelSpellCard.AbsDelGit absDelGit = new AbsDelGit();
-            string tempStrings3 = "\"" + DevconPath + "\"";
+            string quotedDevconPath = "\"" + DevconPath + "\"";
 
 
 
@@ -1140,7 +1140,7 @@ namespace UninstallDrivers
             delete_ghost_devices();
             System.Threading.Thread.Sleep(500);
             // The /r switch lets devcon reboot if the rescan requires it.
-            shellGit.RunCmd(tempStrings3 + " /r rescan");
+            shellGit.RunCmd(quotedDevconPath + " /r rescan");
             SelfLog("Stop processes and service ...");
             KillProcess("info");
             KillProcess("tc_firehose");
